@@ -233,7 +233,7 @@ namespace SolvoDex.PreInstaller
 
                 if (process.ExitCode == 0 || process.ExitCode == 3010)
                 {
-                    if (BELNERELUtility.GetZallezaRegistryKey() != null)
+                    if (BELNERELUtility.GetHeleniRegistryKey() != null)
                     {
                         launchBELNEREL(process.ExitCode);
                     }
