@@ -38,6 +38,7 @@ namespace SolvoDex.PreInstaller
 
             Rectangle rectangle = new Rectangle(0, 88, this.Width, this.Height);
             e.Graphics.FillRectangle(brush, rectangle);
+            brush.Dispose();
         }
 
         protected override void Dispose(bool disposing)

@@ -262,6 +262,8 @@ namespace SolvoDex.PreInstaller
                 {
                     this.launchError(BELNERELUtility.GetString("ERROR_INSTALLATION_UNKNOWN"), process.ExitCode);
                 }
+
+                process.Dispose();
             }
         }
 

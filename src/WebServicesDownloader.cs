@@ -42,7 +42,7 @@ namespace SolvoDex.PreInstaller {
 
         public bool RestartDownload() {
             ShowErrorForm();
-            return this.Run();
+            return m_action == CloseReason.Retry && this.Run();
         }
 
         private void ShowErrorForm() {
