@@ -143,13 +143,13 @@ namespace SolvoDex.PreInstaller {
 
             try {
                 HttpWebRequest wr = (HttpWebRequest)WebRequest.Create(versionInfoURL);
-                XmlDocument frogConfig = new XmlDocument();
+                XmlDocument versionInfo = new XmlDocument();
 
                 using (WebResponse response = wr.GetResponse()) {
                     using (Stream stream = response.GetResponseStream())
                     using (XmlReader xr = XmlReader.Create(stream)) {
-                        frogConfig.Load(xr);
-                        XmlNode root = frogConfig.SelectSingleNode("product/splitURL");
+                        versionInfo.Load(xr);
+                        XmlNode root = versionInfo.SelectSingleNode("product/splitURL");
                         XmlNode downloadNode = root.SelectSingleNode(version);
                         returnValue = downloadNode.InnerText;
                     }

@@ -74,7 +74,7 @@ namespace SolvoDex.PreInstaller
             Directory.CreateDirectory(this.localPath);
 
             client = new WebClient();
-            client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(client_DownloadprogressChanged);
+            client.DownloadProgressChanged += new DownloadProgressChangedEventHandler(client_DownloadProgressChanged);
             client.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(client_DownloadFileCompleted);
 
             client.Headers.Add("user-agent", BELNERELUtility.UserAgent);
@@ -104,7 +104,7 @@ namespace SolvoDex.PreInstaller
             feature3_label.Text = (string)feature3Dict[0];
         }
 
-        private void client_DownloadprogressChanged(object sender, DownloadProgressChangedEventArgs e)
+        private void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             download_progress.Value = e.ProgressPercentage;
         }
@@ -328,7 +328,7 @@ namespace SolvoDex.PreInstaller
                 }
                 else if (client != null)
                 {
-                    client.DownloadProgressChanged -= new DownloadProgressChangedEventHandler(client_DownloadprogressChanged);
+                    client.DownloadProgressChanged -= new DownloadProgressChangedEventHandler(client_DownloadProgressChanged);
                     client.DownloadFileCompleted -= new AsyncCompletedEventHandler(client_DownloadFileCompleted);
                     client.CancelAsync();
                     client.Dispose();
