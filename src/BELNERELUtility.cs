@@ -109,8 +109,7 @@ namespace SolvoDex.PreInstaller {
 
         public static Font ChangeFontSize(Font font, double fontSize) {
             if (font != null) {
-                float actualFontSize = font.Size;
-                if (actualFontSize != fontSize) {
+                if (font.Size != fontSize) {
                     font = new Font(font.Name,
                                         (float)fontSize,
                                         font.Style, font.Unit,
@@ -123,11 +122,7 @@ namespace SolvoDex.PreInstaller {
         }
 
         public static string GetInstallerURL(string versionInfoURL) {
-            string returnValue = String.Empty;
-
-            returnValue = (IntPtr.Size == 8) ? Getx64InstallerURL(versionInfoURL) : Getx86InstallerURL(versionInfoURL);
-
-            return returnValue;
+            return (IntPtr.Size == 8) ? Getx64InstallerURL(versionInfoURL) : Getx86InstallerURL(versionInfoURL);
         }
 
         public static string Getx86InstallerURL(string versionInfoURL) {
