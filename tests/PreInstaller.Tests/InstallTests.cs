@@ -4,7 +4,7 @@ using Xunit;
 
 namespace SolvoDex.PreInstaller.Tests
 {
-    // The download and install jobs end to end, against the stand-in server and installer of stubs/run.sh.
+    // Downloading and installing end to end, against the stand-in server and installer of stubs/run.sh.
     public class InstallTests
     {
         [Fact]
